@@ -7,7 +7,7 @@ public struct Item
 {
     public enum ItemType
     {
-        None,
+        Empty,
         Coin,
         Material,
         Weapon,

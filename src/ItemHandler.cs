@@ -45,14 +45,14 @@ public static class ItemHandler
         // index, and Range(0, n) excludes n.
         for (int i = 0; i < 100; i++)
         {
-            items[Item.ItemType.Weapon][i] = new Item(item: Item.ItemType.Weapon, itemID: i, image: UnityEngine.Random.Range(0, numWeapons), stackable: false, LoremIpsum(2, 3, 1, 3, 1), LoremIpsum(1, 1, 1, 1, 1), price: 0);
+            items[Item.ItemType.Weapon][i] = new Item(type: Item.ItemType.Weapon, itemID: i, spriteID: UnityEngine.Random.Range(0, numWeapons), stackable: false, LoremIpsum(2, 3, 1, 3, 1), LoremIpsum(1, 1, 1, 1, 1), maxStack: 0);
         }
 
         // Materials
         int numMaterials = SpriteHandler.SpriteCount(Item.ItemType.Material);
         for (int i = 0; i < 100; i++)
         {
-            items[Item.ItemType.Material][i] = new Item(item: Item.ItemType.Material, itemID: i, image: UnityEngine.Random.Range(0, numMaterials), stackable: true, LoremIpsum(2, 3, 1, 3, 1), LoremIpsum(1, 1, 1, 1, 1), price: 64);
+            items[Item.ItemType.Material][i] = new Item(type: Item.ItemType.Material, itemID: i, spriteID: UnityEngine.Random.Range(0, numMaterials), stackable: true, LoremIpsum(2, 3, 1, 3, 1), LoremIpsum(1, 1, 1, 1, 1), maxStack: 64);
         }
 
 
@@ -91,11 +91,10 @@ public static class ItemHandler
         // Seeded from Unity's random generator, so the text follows Unity's random state.
         System.Random rand = new System.Random(UnityEngine.Random.Range(1000, 10000000));
 
-        // Next(n) returns 0 to n-1, so the count falls in min+1 to max. For the (2,3,1,3,1) call
-        // that gives 3 words and 2 or 3 sentences. Equal bounds such as 1 and 1 give Next(0) = 0
-        // and a count of 2.
-        int numSentences = rand.Next(maxSentences - minSentences) + minSentences + 1;
-        int numWords = rand.Next(maxWords - minWords) + minWords + 1;
+        // Next(n) returns 0 to n-1, so the count falls in min to max. For the (2,3,1,3,1) call
+        // that gives 2 or 3 words and 1 to 3 sentences; equal bounds such as 1 and 1 give 1.
+        int numSentences = rand.Next(maxSentences - minSentences + 1) + minSentences;
+        int numWords = rand.Next(maxWords - minWords + 1) + minWords;
 
 
         StringBuilder result = new StringBuilder();

@@ -16,6 +16,9 @@ public class MobStats : NetworkBehaviour
 
     private Transform hpBarParent;
 
+    // Mirror's weaver makes this setter for the SyncVar; the stand-in sees the change and calls the hook.
+    public int NetworkcurrentHp { get => currentHp; set => currentHp = value; }
+
     public bool IsDead { get { return currentHp <= 0; } }
 
     public override void OnStartServer()

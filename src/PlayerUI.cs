@@ -24,8 +24,6 @@ public class PlayerUI : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     PlayerCombat playerCmb;
     PlayerInventory playerInv;
     PlayerUIHandler uiHandler;
-    bool showInventoryItemWindow;
-    bool showPlayerItemWindow;
 
     public DraggingItem currentDraggingItem;
 
@@ -58,7 +56,6 @@ public class PlayerUI : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     [SerializeField] GameObject chatMessagePrefab;
     [SerializeField] TMP_InputField chatInput;
     [SerializeField] CanvasGroup chatWindowGroup;
-    float timeAtItemWindowHide;
 
     [Header("PlayerWindow")]
     [SerializeField] TextMeshProUGUI atkText;
@@ -173,15 +170,18 @@ public class PlayerUI : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
             SendChatMessage();
         }
 
-        if (showInventoryItemWindow)
+        foreach (ItemWindow itemWindow in new[] { inventoryItemWindow, playerItemWindow })
         {
-            inventoryItemWindow.ShowWindow();
-        }
-        else
-        {
-            if (Time.time - timeAtItemWindowHide > 0.5f)
+            if (itemWindow.showWindow)
             {
-                inventoryItemWindow.HideWindow();
+                itemWindow.ShowWindow();
+            }
+            else
+            {
+                if (Time.time - itemWindow.timeAtHide > 0.5f)
+                {
+                    itemWindow.HideWindow();
+                }
             }
         }
 
@@ -258,7 +258,7 @@ public class PlayerUI : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
 
     public void HideInventory()
     {
-        showInventoryItemWindow = false;
+        inventoryItemWindow.showWindow = false;
         inventoryWindow.gameObject.SetActive(false);
     }
     public void ShowInventory()
@@ -299,11 +299,11 @@ public class PlayerUI : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
         {
             case DraggingItem.WindowType.Inventory:
                 inventoryItemWindow.ShowItem(item);
-                showInventoryItemWindow = true;
+                inventoryItemWindow.showWindow = true;
                 break;
             case DraggingItem.WindowType.Player:
                 playerItemWindow.ShowItem(item);
-                showPlayerItemWindow = true;
+                playerItemWindow.showWindow = true;
                 break;
         }
     }
