@@ -108,8 +108,7 @@ namespace UnityEngine
 
     public sealed class AudioSource : Behaviour
     {
-        public int timesPlayed;
-        public void Play() => timesPlayed++;
+        public void Play() { }
     }
 
     public sealed class ParticleSystem : Component
