@@ -108,6 +108,7 @@ public static class Commands
     static void Pointer(string kind, GameObject target)
     {
         PointerEventData data = new PointerEventData();
+        hovered.RemoveAll(go => !go);
         List<GameObject> under = kind == "exit" ? Chain(target.transform.parent) : Chain(target.transform);
         switch (kind)
         {
@@ -151,7 +152,7 @@ public static class Commands
             if (!t.gameObject.activeInHierarchy || t.GetComponentsInParentChain<CanvasGroup>().Any(g => g.alpha == 0)) continue;
             TMP_Text text = t.GetComponent<TMP_Text>();
             Image image = t.GetComponent<Image>();
-            if (text && text.enabled && text.text.Length > 0) Console.WriteLine($"{Path(t)}: {text.text.Replace("\n", " / ")}");
+            if (text && text.enabled && text.text.Length > 0) Console.WriteLine($"{Path(t)}: {text.text.Trim().Replace("\n", " / ")}");
             if (image && Scene.bars.Contains(image)) Console.WriteLine($"{Path(t)}: fill {image.fillAmount:F2}");
             else if (image && image.enabled && image.sprite) Console.WriteLine($"{Path(t)}: [{image.sprite.name}]");
             if (t.GetComponent<InputField>()) Console.WriteLine($"{Path(t)}: input \"{t.GetComponent<InputField>().text}\"");
