@@ -267,8 +267,6 @@ namespace Mirror
 
         public event SyncDictionaryChanged Callback;
 
-        public int Count => objects.Count;
-
         public TValue this[TKey key]
         {
             get => objects[key];

@@ -18,7 +18,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
 
         /// <summary>False while the scene is being built: Awake waits for the first frame.</summary>
-        public static bool Running { get; private set; }
+        static bool running;
 
         /// <summary>Makes the object a template: it never runs and is never found.</summary>
         public static GameObject Prefab(GameObject go)
@@ -34,9 +34,9 @@ namespace UnityEngine
 
         public static void Frame()
         {
-            if (!Running)
+            if (!running)
             {
-                Running = true;
+                running = true;
                 foreach (GameObject go in objects.ToList().Where(go => InScene(go) && go.activeInHierarchy))
                 {
                     go.components.OfType<MonoBehaviour>().ToList().ForEach(Wake);
@@ -79,7 +79,7 @@ namespace UnityEngine
             objects.Clear();
             coroutines.Clear();
             doomed.Clear();
-            Running = false;
+            running = false;
             Time.frame = 0;
             Input.Reset();
         }
@@ -117,7 +117,7 @@ namespace UnityEngine
 
         internal static void Wake(MonoBehaviour b)
         {
-            if (!Running || !InScene(b.gameObject) || !b.gameObject.activeInHierarchy) return;
+            if (!running || !InScene(b.gameObject) || !b.gameObject.activeInHierarchy) return;
             if (!b.awoken)
             {
                 b.awoken = true;
@@ -136,7 +136,7 @@ namespace UnityEngine
 
         internal static void Deactivate(GameObject go)
         {
-            if (!Running || !InScene(go)) return;
+            if (!running || !InScene(go)) return;
             foreach (GameObject o in go.Tree().Where(o => o == go || o.activeSelf))
             {
                 foreach (MonoBehaviour b in o.components.OfType<MonoBehaviour>().Where(b => b.awoken && b.enabled))

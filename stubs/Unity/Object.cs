@@ -130,7 +130,6 @@ namespace UnityEngine
 
         public Transform parent { get; private set; }
         public Transform root => parent == null ? this : parent.root;
-        public int childCount => children.Count;
         public Quaternion rotation => parent == null ? localRotation : parent.rotation * localRotation;
         Vector3 lossyScale => parent == null ? localScale : Vector3.Scale(parent.lossyScale, localScale);
 

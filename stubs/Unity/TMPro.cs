@@ -9,12 +9,11 @@ namespace TMPro
     {
         public string text = "";
         public Color color = Color.white;
-        public float fontSize = 8;
 
         public void SetText(string sourceText) => text = sourceText;
 
-        /// <summary>One line of fontSize per line of text.</summary>
-        public float preferredHeight => text.Split('\n').Length * fontSize;
+        /// <summary>Eight pixels a line.</summary>
+        public float preferredHeight => text.Split('\n').Length * 8;
     }
 
     public sealed class TextMeshPro : TMP_Text
