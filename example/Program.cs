@@ -42,7 +42,7 @@ public static class Commands
                     GUI.Click("Hide Cursor");
                     break;
                 case "click":
-                    Find(Arg(1)).GetComponent<Button>().onClick.Invoke();
+                    (Find(Arg(1)).GetComponent<Button>() ?? throw new ArgumentException(Arg(1) + " is not a button")).onClick.Invoke();
                     break;
                 case "type" when Arg(1) == "chat":
                     TMP_InputField chat = Find("chat").GetComponent<TMP_InputField>();
@@ -85,9 +85,13 @@ public static class Commands
             }
             Frames(1);
         }
-        catch (Exception e) when (e is ArgumentException || e is FormatException || e is NullReferenceException)
+        catch (Exception e) when (e is ArgumentException || e is FormatException)
         {
             Console.WriteLine($"cannot do '{line}': {e.Message}");
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine(e);
         }
     }
 

@@ -210,7 +210,7 @@ namespace UnityEngine
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.IsInitOnly || f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
+                        if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || !f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
                         object value = f.GetValue(pair.Key);
                         f.SetValue(pair.Value, value is Object o && map.TryGetValue(o, out Object inside) ? inside : value);
                     }
@@ -291,7 +291,7 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; set; }
         public static Vector2 mouseScrollDelta { get; set; }
 
-        /// <summary>Set by the start: a press shows in GetKeyDown and a release in GetMouseButtonUp for one frame.</summary>
+        /// <summary>Set by the start: a press shows in GetKeyDown or GetMouseButtonDown, a release in GetMouseButtonUp, for one frame.</summary>
         public static void SetKey(KeyCode key, bool pressed)
         {
             if (pressed ? held.Add(key) : held.Remove(key)) (pressed ? down : up).Add(key);
