@@ -89,7 +89,6 @@ public class Projectile : MonoBehaviour
     private void End(AudioType hitType)
     {
         NetworkServer.SendToAll(new ProjectileDestroyMessage { id = id, hitPos = transform.position, hitNormal = -velocity.normalized, hitType = hitType });
-        shooter = null;
         Destroy(gameObject);
     }
 
