@@ -30,6 +30,8 @@ namespace UnityEngine
         public static IEnumerable<T> Live<T>() =>
             objects.Where(go => InScene(go) && go.activeInHierarchy).SelectMany(go => go.components.OfType<T>()).ToList();
 
+        static List<GameObject> Roots() => objects.Where(go => go.transform.parent == null).ToList();
+
         static bool InScene(GameObject go) => go && !go.transform.root.gameObject.prefab;
 
         public static void Frame()
@@ -37,10 +39,7 @@ namespace UnityEngine
             if (!running)
             {
                 running = true;
-                foreach (GameObject go in objects.ToList().Where(go => InScene(go) && go.activeInHierarchy))
-                {
-                    go.components.OfType<MonoBehaviour>().ToList().ForEach(Wake);
-                }
+                Roots().ForEach(Activate);
             }
             Time.frame++;
             foreach (MonoBehaviour b in Behaviours().Where(b => !b.started))
@@ -72,7 +71,7 @@ namespace UnityEngine
         /// <summary>Destroys the whole scene, prefabs included, and rewinds time and input.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in objects.Where(go => go.transform.parent == null).ToList())
+            foreach (GameObject go in Roots())
             {
                 Kill(go, InScene(go) && go.activeInHierarchy);
             }
