@@ -28,6 +28,18 @@ public class ChatTests
     }
 
     [Fact]
+    public void APlayerLoggedInOnAServerChatsUnderTheAccountName()
+    {
+        Game game = new Game();
+        string name = LoginTests.NewName();
+        game.Run("click Server");
+        game.Register(name, "secret");
+        game.Login(name, "secret");
+        string screen = game.Run("type chat hi there", "key Return", "wait 0.1", "show");
+        Assert.Contains($"ChatWindow/Messages/ChatMessage/Text: {name}: hi there", screen);
+    }
+
+    [Fact]
     public void TheChatKeepsTheNewestHundredMessages()
     {
         Game game = new Game();

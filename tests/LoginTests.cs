@@ -6,7 +6,7 @@ using Xunit;
 
 public class LoginTests
 {
-    static string NewName() => "user" + Guid.NewGuid().ToString("N").Substring(0, 8);
+    internal static string NewName() => "user" + Guid.NewGuid().ToString("N").Substring(0, 8);
 
     [Fact]
     public void RegisteringThenLoggingInSpawnsThePlayerUnderTheAccountName()

@@ -63,7 +63,8 @@ namespace Mirror
 
         public static readonly Dictionary<int, NetworkConnection> connections = new Dictionary<int, NetworkConnection>();
         public static bool active { get; internal set; }
-        public static NetworkConnection localConnection => connections.GetValueOrDefault(0);
+        /// <summary>The server's side of this process's own client once it is authenticated, before that the host's.</summary>
+        public static NetworkConnection localConnection => NetworkClient.connection?.peer is { isAuthenticated: true } own ? own : connections.GetValueOrDefault(0);
 
         public static void RegisterHandler<T>(Action<NetworkConnection, T> handler) where T : MessageBase, new() => handlers[typeof(T)] = Read(handler);
 
