@@ -34,9 +34,9 @@ public class GroundItem : NetworkBehaviour, IInteractable
     }
     public void Interact(PlayerInteraction player)
     {
-        player.GetComponent<PlayerEffects>().TargetRpcInvPickupSound();
         if (player.GetComponent<PlayerInventory>().AddItem(item))
         {
+            player.GetComponent<PlayerEffects>().TargetRpcInvPickupSound();
             Destroy(gameObject);
         }
     }
@@ -52,7 +52,7 @@ public class GroundItem : NetworkBehaviour, IInteractable
     {
         if (setup)
         {
-            sprite.localPosition = new Vector2(0, (Mathf.Sin(Time.time - startTime * 2.5f) + 1) / 8f);
+            sprite.localPosition = new Vector2(0, (Mathf.Sin((Time.time - startTime) * 2.5f) + 1) / 8f);
         }
     }
     void OnItemChanged(Item newItem)

@@ -159,11 +159,11 @@ public class LoginScreen : MonoBehaviour
 
     private IEnumerator ConnectionRoutine()
     {
-        curTimeout = 0;
         if (doingNetworkOperation)
         {
             yield break;
         }
+        curTimeout = 0;
         manager.StartClient();
         doingNetworkOperation = true;
 
@@ -199,12 +199,11 @@ public class LoginScreen : MonoBehaviour
     /// </summary>
     private IEnumerator RegisterRoutine()
     {
-        curTimeout = 0;
-
         if (doingNetworkOperation)
         {
             yield break;
         }
+        curTimeout = 0;
         doingNetworkOperation = true;
         manager.StartClient();
 

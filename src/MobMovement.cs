@@ -67,7 +67,7 @@ public class MobMovement : MonoBehaviour
 
         for (int i = 0; i < 30; i++)
         {
-            float iNorm = i / 30f;
+            float iNorm = (i + 1) / 30f;
             float positionPower = 1 / iNorm;
 
             rigid.MovePosition(rigid.position + (direction * positionPower));

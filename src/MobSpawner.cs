@@ -47,6 +47,6 @@ public class MobSpawner : NetworkBehaviour
         // and a corner spawn can sit about 1.41 × roamRadius away.
         GameObject mob = Instantiate(mobPrefab, transform.position + new Vector3(Random.Range(-roamRadius, roamRadius), Random.Range(-roamRadius, roamRadius)), Quaternion.identity);
         NetworkServer.Spawn(mob);
-        mob.GetComponent<MobMovement>().Setup(this, MobHandler.GetMobInfo(Random.Range(0, MobHandler.MobCount)));
+        mob.GetComponent<MobMovement>().Setup(this, info);
     }
 }

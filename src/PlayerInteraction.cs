@@ -1,5 +1,6 @@
 using Mirror;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class PlayerInteraction : NetworkBehaviour
@@ -109,6 +110,12 @@ public class PlayerInteraction : NetworkBehaviour
     [Command]
     void CmdInteract(GameObject toInteract)
     {
-        toInteract.GetComponent<IInteractable>().Interact(this);
+        // only what CheckInteraction can offer: an interactable whose collider lies within the
+        // 3-unit pointer reach plus half the 1.5-unit hover box around the player
+        if (toInteract && toInteract.TryGetComponent(out IInteractable interactable)
+            && Physics2D.OverlapBoxAll(transform.position, new Vector2(7.5f, 7.5f), 0).Any(c => c.gameObject == toInteract))
+        {
+            interactable.Interact(this);
+        }
     }
 }

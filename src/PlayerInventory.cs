@@ -74,7 +74,7 @@ public partial class PlayerInventory : NetworkBehaviour
         coins = coins - toRemove;
     }
 
-    [Command]
+    [Server]
     public void CmdAddItem(Item item)
     {
         AddItem(item);
@@ -111,8 +111,13 @@ public partial class PlayerInventory : NetworkBehaviour
                     toAdd.amount = item.amount - diff;
 
                     inventory[i] = currentItem;
-                    // add the rest in later recursivly
-                    AddItem(toAdd);
+                    // add the rest in later recursivly; if it fits nowhere, put the stack back
+                    if (!AddItem(toAdd))
+                    {
+                        currentItem.amount -= diff;
+                        inventory[i] = currentItem;
+                        return false;
+                    }
                 }
 
                 return true;

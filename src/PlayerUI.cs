@@ -272,7 +272,7 @@ public class PlayerUI : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
         coins = (coins - copperCoins) / 100;
         int silverCoins = coins % 100;
         coins = (coins - silverCoins) / 100;
-        int goldCoins = coins % 100;
+        int goldCoins = coins;
         copperCoinsText.SetText(copperCoins.ToString());
         silverCoinsText.SetText(silverCoins.ToString());
         goldCoinsText.SetText(goldCoins.ToString());

@@ -65,14 +65,18 @@ public class InventoryTests
         Game game = new Game();
         game.Run("click Host", "wait 0.5");
         PlayerInventory inventory = Game.Find<PlayerInventory>();
-        for (int i = 1; i < 25; i++)
+        for (int i = 1; i < 24; i++)
         {
             Assert.True(inventory.AddItem(ItemHandler.GetItem(Item.ItemType.Weapon, i)));
         }
+        Item stack = ItemHandler.GetItem(Item.ItemType.Material, 7);
+        stack.amount = 60;
+        Assert.True(inventory.AddItem(stack));
         GroundItem item = Drop(Game.Find<MobDrops>().itemPrefab, new Vector2(1, 1), Material(5));
         game.Aim(item.transform.position);
-        game.Run("key E", "wait 0.1");
+        game.Run("key E", "wait 0.1", "key I");
         Assert.True(item);
+        Assert.Contains(Slots + "Slot24/Amount: 60", game.Show());
     }
 
     [Fact]

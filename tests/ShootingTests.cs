@@ -50,6 +50,12 @@ public class ShootingTests
     public void ShotsUntilTheMobDiesDropLootGiveXpAndTheSpawnerMakesAnother()
     {
         Game game = new Game();
+        foreach (MobSpawner spawner in Game.All<MobSpawner>())
+        {
+            spawner.mobID = 5;
+        }
+        ItemDrops table = MobHandler.GetMobInfo(5).dropTable;
+        table.minCoins = table.maxCoins = 150;
         game.Run("click Host", "wait 6.5");
         Assert.Equal(6, Game.All<MobStats>().Length);
         MobStats mob = StillMob();
@@ -57,7 +63,9 @@ public class ShootingTests
         game.Run("button 0 down", "wait 1.8", "button 0 up", "wait 0.5");
 
         Assert.True(mob.GetComponent<MobCombat>().IsDead);
-        Assert.NotEmpty(Game.All<GroundItem>());
+        string screen = game.Show();
+        Assert.Contains("ground Copper coins x50", screen);
+        Assert.Contains("ground Silver coins x1", screen);
         PlayerStats stats = Game.Find<PlayerStats>();
         Assert.Equal((2, 0), (stats.currentLevel, stats.currentXp));
         Assert.Contains("PlayerCanvas/Container/Portrait/Level: 2", game.Show());

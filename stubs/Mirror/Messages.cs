@@ -87,6 +87,8 @@ namespace Mirror
 
     public sealed class CommandAttribute : Attribute { }
 
+    public sealed class ServerAttribute : Attribute { }
+
     public sealed class ClientRpcAttribute : Attribute { }
 
     public sealed class TargetRpcAttribute : Attribute { }
