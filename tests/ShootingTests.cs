@@ -68,7 +68,7 @@ public class ShootingTests
         Assert.Contains("ground Silver coins x1", screen);
         PlayerStats stats = Game.Find<PlayerStats>();
         Assert.Equal((2, 0), (stats.currentLevel, stats.currentXp));
-        Assert.Contains("PlayerCanvas/Container/Portrait/Level: 2", game.Show());
+        Assert.Contains("PlayerCanvas/Container/Portrait/Level: 2", screen);
 
         game.Run("wait 1");
         Assert.False(mob);
