@@ -96,10 +96,8 @@ public class GroundItem : NetworkBehaviour, IInteractable
         {
             t += Time.deltaTime;
             pos = pos + dir * Time.deltaTime;
-            Vector2 posFinal = pos;
-            Vector2 spritePosFinal = Vector2.up * Mathf.Sin(t * 3.1415927f);
-            transform.position = posFinal;
-            sprite.localPosition = spritePosFinal;
+            transform.position = pos;
+            sprite.localPosition = Vector2.up * Mathf.Sin(t * Mathf.PI);
             yield return null;
         }
     }

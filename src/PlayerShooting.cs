@@ -183,7 +183,7 @@ public class PlayerShooting : NetworkBehaviour
         Vector2 screenPoint = Camera.main.WorldToScreenPoint(transform.position);
         myPos.x = myPos.x - screenPoint.x;
         myPos.y = myPos.y - screenPoint.y;
-        float angle = Mathf.Atan2(-myPos.y, -myPos.x) * 57.29578f;
+        float angle = Mathf.Atan2(-myPos.y, -myPos.x) * Mathf.Rad2Deg;
         angle += 180f;
 
         weaponRotation = angle;
