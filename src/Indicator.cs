@@ -27,7 +27,7 @@ public class Indicator : MonoBehaviour
             for (int j = 0; j < texts.Length; j++)
             {
                 Color c = texts[j].color;
-                c.a = 1.0f - (float)i / 60.0f;
+                c.a = 1.0f - i / 60.0f;
                 texts[j].color = c;
                 texts[j].sortingOrder -= 1;
             }

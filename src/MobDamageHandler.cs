@@ -75,7 +75,7 @@ public class MobDamageHandler : NetworkBehaviour
                     if (xpInfo.Key != null)
                     {
                         PlayerStats player = xpInfo.Key.GetComponent<PlayerStats>();
-                        float damagePercent = (float)xpInfo.Value / (float)stats.maxHp;
+                        float damagePercent = (float)xpInfo.Value / stats.maxHp;
                         player.ReceiveXp((int)(damagePercent * xpOnKill), transform.position);
                     }
                 }

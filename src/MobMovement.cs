@@ -71,7 +71,7 @@ public class MobMovement : MonoBehaviour
             float positionPower = 1 / iNorm;
 
             rigid.MovePosition(rigid.position + (direction * positionPower));
-            curMag = Mathf.Lerp(curMag, 0, (float)i / 30f);
+            curMag = Mathf.Lerp(curMag, 0, i / 30f);
             yield return new WaitForFixedUpdate();
         }
     }

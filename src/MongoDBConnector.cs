@@ -6,6 +6,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Linq.Expressions;
 using MongoDB.Bson;
 using MongoDB.Driver;
 using UnityEngine;
@@ -37,8 +38,7 @@ public class MongoDBConnector
     {
         var collection = db.GetCollection<T>(collectionName);
         // FirstOrDefault gives default(T), which is null for classes, when nothing matches.
-        var item = collection.Find(filter).FirstOrDefault();
-        return item;
+        return collection.Find(filter).FirstOrDefault();
     }
 
     public T FindDocument<T>(string collectionName)
@@ -46,34 +46,28 @@ public class MongoDBConnector
         var collection = db.GetCollection<T>(collectionName);
         // An empty filter matches every document, so this returns whichever one the server yields
         // first.
-        var item = collection.Find(new BsonDocument()).FirstOrDefault();
-        return item;
+        return collection.Find(new BsonDocument()).FirstOrDefault();
     }
-    public T FindDocument<T>(string collectionName, System.Linq.Expressions.Expression<Func<T, bool>> expression)
+    public T FindDocument<T>(string collectionName, Expression<Func<T, bool>> expression)
     {
         var collection = db.GetCollection<T>(collectionName);
-        var item = collection.Find(expression).FirstOrDefault();
-        return item;
+        return collection.Find(expression).FirstOrDefault();
     }
 
     public List<T> FindDocuments<T>(string collectionName, BsonDocument filter)
     {
         var collection = db.GetCollection<T>(collectionName);
-        var items = new List<T>();
-        items = collection.Find(filter).ToList();
-        return items;
+        return collection.Find(filter).ToList();
     }
 
     public List<T> FindDocuments<T>(string collectionName)
     {
 
         var collection = db.GetCollection<T>(collectionName);
-        var items = new List<T>();
-        items = collection.Find(new BsonDocument()).ToList();
-        return items;
+        return collection.Find(new BsonDocument()).ToList();
     }
 
-    public List<T> FindDocuments<T>(string collectionName, System.Linq.Expressions.Expression<Func<T, bool>> expr)
+    public List<T> FindDocuments<T>(string collectionName, Expression<Func<T, bool>> expr)
     {
         var collection = db.GetCollection<T>(collectionName);
         return collection.Find(expr).ToList();

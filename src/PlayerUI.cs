@@ -124,9 +124,9 @@ public class PlayerUI : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
         {
             return;
         }
-        float mpPercent = (float)playerStats.currentMp / (float)playerStats.maxMp;
-        float hpPercent = (float)playerStats.currentHp / (float)playerStats.maxHp;
-        float xpPercent = (float)playerStats.currentXp / (float)playerStats.LevelXP;
+        float mpPercent = (float)playerStats.currentMp / playerStats.maxMp;
+        float hpPercent = (float)playerStats.currentHp / playerStats.maxHp;
+        float xpPercent = (float)playerStats.currentXp / playerStats.LevelXP;
         mpBar.fillAmount = mpPercent;
         hpBar.fillAmount = hpPercent;
         xpBar.fillAmount = xpPercent;

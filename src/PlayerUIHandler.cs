@@ -1,4 +1,5 @@
 using Mirror;
+using System.Collections.Generic;
 using System.Numerics;
 using System.Timers;
 using UnityEngine;
@@ -20,7 +21,7 @@ public class PlayerUIHandler : NetworkBehaviour
         ui.RedrawCoins(coins);
     }
 
-    public void RedrawInventory(int slots, System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, Item>> inv)
+    public void RedrawInventory(int slots, List<KeyValuePair<int, Item>> inv)
     {
         ui.RedrawInventory(slots, inv);
     }
